@@ -1,4 +1,5 @@
 using nfse_cancela_prefeituramoderna_v2.Resquest;
+using nfse_cancela_prefeituramoderna_v2.Response;
 using nfse_consulta_prefeituramoderna_v2.Response;
 using nfse_envio_prefeituramoderna_v2.Request;
 using nfse_envio_prefeituramoderna_v2.Response;
@@ -16,6 +17,10 @@ using RestSharp;
 using DadosNota = nfse_envio_prefeituramoderna_v2.Request.DadosNota;
 using Prestador = nfse_envio_prefeituramoderna_v2.Request.Prestador;
 using Rps = nfse_envio_prefeituramoderna_v2.Request.Rps;
+using Tomador = nfse_envio_prefeituramoderna_v2.Request.Tomador;
+using Endereco = nfse_envio_prefeituramoderna_v2.Request.Endereco;
+using Valores = nfse_envio_prefeituramoderna_v2.Request.Valores;
+using Servico = nfse_envio_prefeituramoderna_v2.Request.Servico;
 
 namespace plugins
 {

@@ -100,6 +100,16 @@ namespace nfse_envio_prefeituramoderna_v2.Request
 
     }
 
+    public class Contato
+    {
+        private string _telefone;
+        private string _email;
+        [JsonProperty("Telefone")]
+        public string Telefone { get { return _telefone; } set { _telefone = value; } }
+        [JsonProperty("Email")]
+        public string Email { get { return _email; } set { _email = value; } }
+    }
+
     public class Rps
     {
         private long? _numero;

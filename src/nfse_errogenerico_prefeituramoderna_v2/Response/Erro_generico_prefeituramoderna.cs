@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using System.Collections.Generic;
 
 namespace nfse_errogenerico_prefeituramoderna_v2.Response
 {
@@ -10,5 +11,11 @@ namespace nfse_errogenerico_prefeituramoderna_v2.Response
     {
         [JsonProperty("Message")]
         public Message Message { get; set; }
+    }
+
+    public class Message
+    {
+        [JsonProperty("DetailError")]
+        public List<string> DetailError { get; set; }
     }
 }
