@@ -19,7 +19,7 @@ namespace Funcoes
                 caminho = "configurador.json";
             if (!File.Exists(caminho))
                 return string.Empty;
-            JToken valor = JObject.Parse(File.ReadAllText(caminho))[cnpj ?? string.Empty]?[nome];
+            JToken valor = JObject.Parse(File.ReadAllText(caminho))[cnpj]?[nome];
             return valor == null ? string.Empty : valor.ToString();
         }
 
