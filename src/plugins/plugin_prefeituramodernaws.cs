@@ -21,6 +21,7 @@ using Tomador = nfse_envio_prefeituramoderna_v2.Request.Tomador;
 using Endereco = nfse_envio_prefeituramoderna_v2.Request.Endereco;
 using Valores = nfse_envio_prefeituramoderna_v2.Request.Valores;
 using Servico = nfse_envio_prefeituramoderna_v2.Request.Servico;
+using Contato = nfse_consulta_prefeituramoderna_v2.Request.Contato;
 
 namespace plugins
 {

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
+using nfse_consulta_prefeituramoderna_v2.Request;
 
 namespace nfse_envio_prefeituramoderna_v2.Request
 {
@@ -98,16 +99,6 @@ namespace nfse_envio_prefeituramoderna_v2.Request
         [JsonProperty("Contato")]
         public Contato Contato { get { return _contato; } set { _contato = value; } }
 
-    }
-
-    public class Contato
-    {
-        private string _telefone;
-        private string _email;
-        [JsonProperty("Telefone")]
-        public string Telefone { get { return _telefone; } set { _telefone = value; } }
-        [JsonProperty("Email")]
-        public string Email { get { return _email; } set { _email = value; } }
     }
 
     public class Rps
