@@ -181,15 +181,15 @@ public class PluginTests : IDisposable
     }
 
     [Fact]
-    public void BaseCalculo_DescontaOsDescontosENaoAsDeducoes()
+    public void BaseCalculo_DescontaDeducoesEDescontoIncondicionado()
     {
         var envio = Envelope<BeltaroEnviarLoteRpsEnvio>("enviar");
         Rps(envio).Servico.Valores.DescontoCondicionado = 20m;
         Rps(envio).Servico.Valores.ValorDeducoes = 100m;
         string token = "";
         var valores = _plugin.ConverteEnviarLoteRpsEnvio(envio, ref token).DadosNota.Valores;
-        Assert.Equal(930m, valores.BaseCalculo);
-        Assert.Equal(930m, valores.ValorTotalNota);
+        Assert.Equal(850m, valores.BaseCalculo);
+        Assert.Equal(850m, valores.ValorTotalNota);
         Assert.Equal("token", token);
     }
 

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Runtime.Serialization.Json;
+using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using nfsecomum;
@@ -100,7 +101,7 @@ namespace plugins
                     string errosRetornoAPI = string.Empty;
                     // Joins the API's detail messages with ". ", e.g. ["A","B"] gives "A. B. ",
                     // and the trailing space is trimmed when the text is written into Correcao.
-                    // The text is inserted without XML escaping.
+                    // The text is XML-escaped when it is inserted.
                     foreach (var erroAPI in ERRO.Message.DetailError)
                         errosRetornoAPI += erroAPI + ". ";
 
@@ -113,7 +114,7 @@ namespace plugins
                                     "<MensagemRetorno>" +
                                     "<Codigo>E</Codigo>" +
                                     "<Mensagem>Verficiar Log do integrador para identificar erro</Mensagem>" +
-                                    "<Correcao>" + errosRetornoAPI.Trim() + "</Correcao>" +
+                                    "<Correcao>" + SecurityElement.Escape(errosRetornoAPI.Trim()) + "</Correcao>" +
                                     "</MensagemRetorno>" +
                                     "</ListaMensagemRetorno>" +
                                "</EnviarLoteRpsResposta>";
@@ -143,7 +144,7 @@ namespace plugins
                                 "<MensagemRetorno>" +
                                 "<Codigo>E</Codigo>" +
                                 "<Mensagem>Verficiar Log do integrador para identificar erro</Mensagem>" +
-                                "<Correcao>" + ex.Message + "</Correcao>" +
+                                "<Correcao>" + SecurityElement.Escape(ex.Message) + "</Correcao>" +
                                 "</MensagemRetorno>" +
                                 "</ListaMensagemRetorno>" +
                            "</EnviarLoteRpsResposta>";
@@ -193,7 +194,7 @@ namespace plugins
                                            "<ListaMensagemRetorno>" +
                                                 "<MensagemRetorno>" +
                                                 "<Codigo>E99</Codigo>" +
-                                                "<Mensagem>" + errosRetornoAPI.Trim() + "</Mensagem>" +
+                                                "<Mensagem>" + SecurityElement.Escape(errosRetornoAPI.Trim()) + "</Mensagem>" +
                                                 "<Correcao>Verficiar Log do integrador para identificar erro.</Correcao>" +
                                                 "</MensagemRetorno>" +
                                            "</ListaMensagemRetorno>" +
@@ -237,7 +238,7 @@ namespace plugins
                                       "<ListaMensagemRetorno>" +
                                            "<MensagemRetorno>" +
                                            "<Codigo>E97</Codigo>" +
-                                           "<Mensagem>" + ex.Message + "</Mensagem>" +
+                                           "<Mensagem>" + SecurityElement.Escape(ex.Message) + "</Mensagem>" +
                                            "</MensagemRetorno>" +
                                       "</ListaMensagemRetorno>" +
                                  "</ConsultarLoteRpsResposta>";
@@ -282,7 +283,7 @@ namespace plugins
                                "<ListaMensagemRetorno>" +
                                  "<MensagemRetorno>" +
                                    "<Codigo>E</Codigo>" +
-                                   "<Mensagem>" + errosRetornoAPI.Trim() + "</Mensagem>" +
+                                   "<Mensagem>" + SecurityElement.Escape(errosRetornoAPI.Trim()) + "</Mensagem>" +
                                  "</MensagemRetorno>" +
                                "</ListaMensagemRetorno>" +
                                "</ConsultarNfseRpsResposta>";
@@ -321,7 +322,7 @@ namespace plugins
                              "<ListaMensagemRetorno>" +
                              "<MensagemRetorno>" +
                              "<Codigo>E97</Codigo>" +
-                             "<Mensagem>" + ex.Message + "</Mensagem>" +
+                             "<Mensagem>" + SecurityElement.Escape(ex.Message) + "</Mensagem>" +
                              "</MensagemRetorno>" +
                              "</ListaMensagemRetorno>" +
                              "</ConsultarNfseRpsResposta>";
@@ -358,7 +359,7 @@ namespace plugins
                                "<ListaMensagemRetorno>" +
                                  "<MensagemRetorno>" +
                                    "<Codigo>E</Codigo>" +
-                                   "<Mensagem>" + errosRetornoAPI.Trim() + "</Mensagem>" +
+                                   "<Mensagem>" + SecurityElement.Escape(errosRetornoAPI.Trim()) + "</Mensagem>" +
                                  "</MensagemRetorno>" +
                                "</ListaMensagemRetorno>" +
                                "</ConsultarNfseFaixaResposta>";
@@ -399,7 +400,7 @@ namespace plugins
                              "<ListaMensagemRetorno>" +
                              "<MensagemRetorno>" +
                              "<Codigo>E97</Codigo>" +
-                             "<Mensagem>" + ex.Message + "</Mensagem>" +
+                             "<Mensagem>" + SecurityElement.Escape(ex.Message) + "</Mensagem>" +
                              "</MensagemRetorno>" +
                              "</ListaMensagemRetorno>" +
                              "</ConsultarNfseFaixaResposta>";
@@ -435,7 +436,7 @@ namespace plugins
                                "<ListaMensagemRetorno>" +
                                  "<MensagemRetorno>" +
                                    "<Codigo>E99</Codigo>" +
-                                   "<Mensagem>" + errosRetornoAPI.Trim() + "</Mensagem>" +
+                                   "<Mensagem>" + SecurityElement.Escape(errosRetornoAPI.Trim()) + "</Mensagem>" +
                                    "<Correcao>Verifcar erro retornado!</Correcao>" +
                                  "</MensagemRetorno>" +
                                "</ListaMensagemRetorno>" +
@@ -477,7 +478,7 @@ namespace plugins
                              "<ListaMensagemRetorno>" +
                              "<MensagemRetorno>" +
                              "<Codigo>E97</Codigo>" +
-                             "<Mensagem>" + ex.Message + "</Mensagem>" +
+                             "<Mensagem>" + SecurityElement.Escape(ex.Message) + "</Mensagem>" +
                              "<Correcao>Verifcar erro retornado!</Correcao>" +
                              "</MensagemRetorno>" +
                              "</ListaMensagemRetorno>" +
@@ -496,8 +497,9 @@ namespace plugins
             // Values 0xC00 and 0x3000 are the SecurityProtocolType members Tls12 and Tls13, which
             // .NET Framework 4.0 does not name, hence the numeric cast. This assignment is
             // process-wide, so every later HTTPS call in the host process also uses only these
-            // protocols.
-            ServicePointManager.SecurityProtocol = (SecurityProtocolType)(0xc00 | 0x3000);
+            // protocols. A runtime that rejects Tls13 falls back to Tls12 alone.
+            try { ServicePointManager.SecurityProtocol = (SecurityProtocolType)(0xc00 | 0x3000); }
+            catch (NotSupportedException) { ServicePointManager.SecurityProtocol = (SecurityProtocolType)0xc00; }
             var client = new RestClient(url);            
             client.Timeout = -1;
             RestRequest request = new RestRequest(metodo);
@@ -665,9 +667,9 @@ namespace plugins
             CONTATO_ENVIO.Email = TOMADOR.Contato.Email;
             TOMADOR_ENVIO.Endereco = ENDERECO_ENVIO;
             TOMADOR_ENVIO.Contato = CONTATO_ENVIO;
-            // The base is the service value minus both discounts, e.g. 1000 - 50 - 20 = 930.
-            // Deductions are not subtracted. The same value is sent as the total of the invoice.
-            decimal BC = VALORES.ValorServicos - VALORES.DescontoIncondicionado - VALORES.DescontoCondicionado;
+            // The base is the service value minus deductions and the unconditioned discount, e.g.
+            // 1000 - 100 - 50 = 850. The same value is sent as the total of the invoice.
+            decimal BC = VALORES.ValorServicos - VALORES.ValorDeducoes - VALORES.DescontoIncondicionado;
 
             Valores VALORES_ENVIO = new Valores();
             VALORES_ENVIO.ValorServicos = VALORES.ValorServicos;
