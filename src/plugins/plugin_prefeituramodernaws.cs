@@ -1,4 +1,4 @@
-using nfse_cancela_prefeituramoderna_v2.Resquest;
+using nfse_cancela_prefeituramoderna_v2.Request;
 using nfse_cancela_prefeituramoderna_v2.Response;
 using nfse_consulta_prefeituramoderna_v2.Response;
 using nfse_envio_prefeituramoderna_v2.Request;
@@ -751,11 +751,11 @@ namespace plugins
         {
             token = Funcoes.FunGenericas.BuscaChaveConfigurador(orig.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item);
             Cancela_prefeituramoderna RESULT = new Cancela_prefeituramoderna();
-            nfse_cancela_prefeituramoderna_v2.Resquest.Prestador PRESTADOR = new nfse_cancela_prefeituramoderna_v2.Resquest.Prestador();
+            nfse_cancela_prefeituramoderna_v2.Request.Prestador PRESTADOR = new nfse_cancela_prefeituramoderna_v2.Request.Prestador();
             PRESTADOR.InscricaoMunicipal = Int64.Parse(orig.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal);
             Cancelamento CANCELAMENTO = new Cancelamento();
             CANCELAMENTO.Motivo = "Servico nao prestado";
-            nfse_cancela_prefeituramoderna_v2.Resquest.DadosNota DADOSNOTA = new nfse_cancela_prefeituramoderna_v2.Resquest.DadosNota();
+            nfse_cancela_prefeituramoderna_v2.Request.DadosNota DADOSNOTA = new nfse_cancela_prefeituramoderna_v2.Request.DadosNota();
             
             string StringTratada = Funcoes.FunGenericas.BuscaComplementosConfigurador(orig.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item, "formataNumero");
             if(StringTratada == "nao")

@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-namespace nfse_cancela_prefeituramoderna_v2.Resquest
+namespace nfse_cancela_prefeituramoderna_v2.Request
 {
     /// <summary>
     /// Root object of a cancellation request; it serializes as a JSON object whose only key is
