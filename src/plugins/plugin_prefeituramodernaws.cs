@@ -447,7 +447,7 @@ namespace plugins
                     Cancela_response_prefeituramoderna RESPONSE = Newtonsoft.Json.JsonConvert.DeserializeObject<Cancela_response_prefeituramoderna>(RESPOSTA_PLUGIN.Content);
                     // DataHora is the local machine time at the moment the reply is built, not a
                     // time returned by the API.
-                    var consultation_date_encoded = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
+                    var data_cancelamento_encoded = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
                     resposta = "<CancelarNfseResposta xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns=\"http://www.abrasf.org.br/nfse.xsd\">" +
                                "<RetCancelamento>" +
                                "<NfseCancelamento versao=\"2.00\">" +
@@ -465,7 +465,7 @@ namespace plugins
                                "<CodigoCancelamento>2</CodigoCancelamento>" +
                                "</InfPedidoCancelamento>" +
                                "</Pedido>"+
-                               "<DataHora>" + consultation_date_encoded + "</DataHora>" +
+                               "<DataHora>" + data_cancelamento_encoded + "</DataHora>" +
                                "</Confirmacao>"+
                                "</NfseCancelamento>"+
                                "</RetCancelamento>"+
@@ -584,8 +584,8 @@ namespace plugins
             string enviarCodigoLC116 = string.Empty;
             enviarCodigoLC116 = Funcoes.FunGenericas.BuscaComplementosConfigurador(orig.EnviarLoteRpsEnvio.LoteRps.CpfCnpj.Item, "enviarCodigoLC116");
 
-            string codigoMunickipalAtividade = string.Empty;
-            codigoMunickipalAtividade = Funcoes.FunGenericas.BuscaComplementosConfigurador(orig.EnviarLoteRpsEnvio.LoteRps.CpfCnpj.Item, "codigoMunicipalAtividade");
+            string codigoMunicipalAtividade = string.Empty;
+            codigoMunicipalAtividade = Funcoes.FunGenericas.BuscaComplementosConfigurador(orig.EnviarLoteRpsEnvio.LoteRps.CpfCnpj.Item, "codigoMunicipalAtividade");
 
             Envio_prefeituramoderna RESULT = new Envio_prefeituramoderna();
 
@@ -630,11 +630,11 @@ namespace plugins
 
             // A numeric "codigoMunicipalAtividade" setting overrides both earlier choices of
             // activity code. A non-numeric value is logged and ignored.
-            if (!string.IsNullOrEmpty(codigoMunickipalAtividade))
+            if (!string.IsNullOrEmpty(codigoMunicipalAtividade))
             {
                 long valorConvertido;
-                if (!Int64.TryParse(codigoMunickipalAtividade, out valorConvertido))
-                    Log.WriteLine(" [ConverteEnviarLoteRpsEnvio]: Não foi possível converter o valor " + codigoMunickipalAtividade);
+                if (!Int64.TryParse(codigoMunicipalAtividade, out valorConvertido))
+                    Log.WriteLine(" [ConverteEnviarLoteRpsEnvio]: Não foi possível converter o valor " + codigoMunicipalAtividade);
                 else
                     ATIVIDADE.Codigo = valorConvertido;
             }
