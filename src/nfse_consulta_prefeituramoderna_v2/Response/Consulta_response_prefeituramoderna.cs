@@ -3,8 +3,8 @@ using Newtonsoft.Json;
 namespace nfse_consulta_prefeituramoderna_v2.Response
 {
     /// <summary>
-    /// The DadosNfse used here is declared outside this namespace, so its fields come from its own
-    /// definition.
+    /// The DadosNfse used here is declared in DadosNfse.cs, in this same namespace, so its fields
+    /// come from that definition.
     /// </summary>
     public class Consulta_response_prefeituramoderna
     {
